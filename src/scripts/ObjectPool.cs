@@ -1,0 +1,37 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ObjectPool : MonoBehaviour {
+    public static ObjectPool manager;
+
+    public Transform bloodDrops;
+    public Transform bloodPool;
+    public Transform shit;
+    public Transform[] loot;
+
+    Dictionary<Transform, List<Transform>> pools = new Dictionary<Transform, List<Transform>>();
+
+    void Awake() {
+        manager = this;
+    }
+
+    //devolve uma instância livre do prefab, ou uma nova
+    public Transform request(Transform prefab, Vector3 position, Vector3 rotation) {
+        if (!pools.ContainsKey(prefab))
+        {
+            pools[prefab] = new List<Transform>();
+        }
+
+        Transform item = pools[prefab].Find(pooled => !pooled.gameObject.activeSelf);
+        if (item == null)
+        {
+            item = Instantiate(prefab, position, Quaternion.identity);
+            pools[prefab].Add(item);
+        }
+
+        item.position = position;
+        item.eulerAngles = rotation;
+        item.gameObject.SetActive(true);
+        return item;
+    }
+}
