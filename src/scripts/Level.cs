@@ -789,6 +789,9 @@ public class Level : MonoBehaviour {
             bankPassed = true;
         }
 
+        levelGate = newModule.GetChild(0);
+        levelGate.GetChild(0).GetComponent<TextMesh>().text = levelTitle;
+
         if (levelCount == 30 && character.lifeCount > 1)
         {
             Achievements.Unlock("ACHIEVEMENT_ID_LEVEL_30", null, 100);
