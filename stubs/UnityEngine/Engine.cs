@@ -60,13 +60,18 @@ namespace UnityEngine
             }
             foreach (FieldInfo field in behaviour.GetType().GetFields())
             {
-                if (field.GetValue(behaviour) == null && field.FieldType.IsArray)
+                Type type = field.FieldType;
+                if (field.GetValue(behaviour) != null)
                 {
-                    field.SetValue(behaviour, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+                    continue;
                 }
-                else if (field.GetValue(behaviour) == null && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                if (type.IsArray)
                 {
-                    field.SetValue(behaviour, Activator.CreateInstance(field.FieldType));
+                    field.SetValue(behaviour, Array.CreateInstance(type.GetElementType(), 0));
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(behaviour, Activator.CreateInstance(type));
                 }
             }
             behaviours.Add(behaviour);
