@@ -17,16 +17,18 @@ public class ObjectPool : MonoBehaviour {
 
     //devolve uma instância livre do prefab, ou uma nova
     public Transform request(Transform prefab, Vector3 position, Vector3 rotation) {
-        if (!pools.ContainsKey(prefab))
+        List<Transform> instances;
+        if (!pools.TryGetValue(prefab, out instances))
         {
-            pools[prefab] = new List<Transform>();
+            instances = new List<Transform>();
+            pools[prefab] = instances;
         }
 
-        Transform item = pools[prefab].Find(pooled => !pooled.gameObject.activeSelf);
+        Transform item = instances.Find(pooled => !pooled.gameObject.activeSelf);
         if (item == null)
         {
             item = Instantiate(prefab, position, Quaternion.identity);
-            pools[prefab].Add(item);
+            instances.Add(item);
         }
 
         item.position = position;

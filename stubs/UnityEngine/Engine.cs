@@ -14,16 +14,14 @@ namespace UnityEngine
             public float resumeAt;
         }
 
-        static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static List<MonoBehaviour> started = new List<MonoBehaviour>();
+        static List<MonoBehaviour> unstarted = new List<MonoBehaviour>();
         static List<Routine> routines = new List<Routine>();
         static float time;
 
         // a new start of the game: no scene, no coroutines, nothing saved
         public static void Reset()
         {
-            behaviours.Clear();
-            started.Clear();
+            unstarted.Clear();
             routines.Clear();
             time = 0;
             PlayerPrefs.values.Clear();
@@ -34,11 +32,11 @@ namespace UnityEngine
         {
             time += Time.deltaTime;
             List<Routine> waiting = new List<Routine>(routines);
-            foreach (MonoBehaviour behaviour in behaviours.ToArray())
+            foreach (MonoBehaviour behaviour in unstarted.ToArray())
             {
-                if (!started.Contains(behaviour) && behaviour.gameObject.activeSelf)
+                if (behaviour.gameObject.activeSelf)
                 {
-                    started.Add(behaviour);
+                    unstarted.Remove(behaviour);
                     Call(behaviour, "Start");
                 }
             }
@@ -74,13 +72,13 @@ namespace UnityEngine
                     field.SetValue(behaviour, Activator.CreateInstance(type));
                 }
             }
-            behaviours.Add(behaviour);
+            unstarted.Add(behaviour);
             Call(behaviour, "Awake");
         }
 
         internal static void Remove(MonoBehaviour behaviour)
         {
-            behaviours.Remove(behaviour);
+            unstarted.Remove(behaviour);
         }
 
         internal static void Run(IEnumerator steps)
