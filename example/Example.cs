@@ -57,8 +57,8 @@ public static class Example {
 
         level.levelConnector = new GameObject("LevelConnector").transform;
         level.levelConnector.gameObject.AddComponent<Animation>();
-        Child("Ground0", level.levelConnector).gameObject.AddComponent<Renderer>();
-        Child("Ground1", level.levelConnector).gameObject.AddComponent<Renderer>();
+        Child("Ground0", level.levelConnector).gameObject.AddComponent<MeshRenderer>();
+        Child("Ground1", level.levelConnector).gameObject.AddComponent<MeshRenderer>();
         level.sandGrounds = new[] { new Material { name = "Sand0" }, new Material { name = "Sand1" } };
         level.earthGrounds = new[] { new Material { name = "Earth0" }, new Material { name = "Earth1" } };
         level.grassGrounds = new[] { new Material { name = "Grass0" }, new Material { name = "Grass1" } };

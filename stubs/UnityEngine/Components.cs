@@ -16,9 +16,13 @@ namespace UnityEngine
     {
     }
 
-    public class Renderer : Component
+    public abstract class Renderer : Component
     {
         public Material material;
+    }
+
+    public class MeshRenderer : Renderer
+    {
     }
 
     public class TextMesh : Component
